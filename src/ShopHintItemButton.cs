@@ -1,3 +1,4 @@
+using System;
 using OneLine.Shop;
 using UniRx;
 using UniRx.Triggers;

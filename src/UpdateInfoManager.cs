@@ -1,4 +1,4 @@
-using Main.Game.SceneData;
+using static Main.Game.SceneData;
 
 public static class UpdateInfoManager
 {

@@ -164,7 +164,7 @@ namespace UnityEngine.UI
 
         internal bool Visible
         {
-            get { return color.a * GetComponent<CanvasRenderer>().GetAlpha() > 0.001f; }
+            get { return color.a * GetComponent<CanvasRenderer>().GetAlpha() > 0.001f && !(this is Image image && image.fillAmount <= 0); }
         }
     }
 

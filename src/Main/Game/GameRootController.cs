@@ -9,6 +9,7 @@ using DG.Tweening;
 using UniRx;
 using Main.Common;
 using Main.Data;
+using GeneralAds.Common;
 
 namespace Main.Game
 {

@@ -1,0 +1,9 @@
+namespace Main.Data
+{
+    public enum TutorialType
+    {
+        Normal,
+        MultiLine,
+        OneWay,
+    }
+}

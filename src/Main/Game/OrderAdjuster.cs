@@ -1,0 +1,33 @@
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+
+namespace Main.Game
+{
+    /// <summary>
+    /// 線の描画順: drawn lines above undrawn ones, else the order they were added.
+    /// </summary>
+    public class OrderAdjuster : MonoBehaviour
+    {
+        private readonly List<LineController> lines = new List<LineController>();
+
+        public void Clear()
+        {
+            lines.Clear();
+        }
+
+        public void AddLine(LineController line)
+        {
+            lines.Add(line);
+        }
+
+        public void OrderAll()
+        {
+            var ordered = lines.Where(line => line != null).OrderBy(line => line.drawLineCount > 0).ToList();
+            for (int i = 0; i < ordered.Count; i++)
+            {
+                ordered[i].transform.SetSiblingIndex(i);
+            }
+        }
+    }
+}
