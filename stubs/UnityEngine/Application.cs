@@ -83,7 +83,7 @@ namespace UnityEngine
             logMessageReceived = null;
             platform = RuntimePlatform.Android;
             internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
-            version = "1.0.0";
+            version = Environment.GetEnvironmentVariable("UNITY_APP_VERSION") ?? "1.0.0";
         }
 
         internal static void Raise(string condition, string stackTrace, LogType type)

@@ -164,7 +164,8 @@ namespace UnityEngine.UI
 
         internal bool Visible
         {
-            get { return color.a * GetComponent<CanvasRenderer>().GetAlpha() > 0.001f && !(this is Image image && image.fillAmount <= 0); }
+            get { return color.a * GetComponent<CanvasRenderer>().GetAlpha() > 0.001f 
+                && !(this is Image image && image.fillAmount <= 0) && !(this is Text text && string.IsNullOrEmpty(text.text)); }
         }
     }
 
