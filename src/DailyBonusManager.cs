@@ -106,7 +106,7 @@ public class DailyBonusManager : MonoBehaviour
   {
     if (serverTimeSec != null)
     {
-      serverTimeSec -= Time.fixedDeltaTime;
+      serverTimeSec += Time.fixedDeltaTime;
     }
 
     if (SecTimeUntilNextLoginBonus != null)
