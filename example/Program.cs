@@ -174,7 +174,7 @@ public static class Program
     }
 
     // What the scene file sets in the inspector
-    static void Set(object target, string field, object value)
+    public static void Set(object target, string field, object value)
     {
         var type = target.GetType();
         while (type.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic) == null)
