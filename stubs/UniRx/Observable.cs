@@ -241,7 +241,6 @@ namespace UniRx
 
     public class StringReactiveProperty
     {
-        public string Value { get; set; }
     }
 
     public class WWWErrorException : Exception
