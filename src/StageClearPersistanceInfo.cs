@@ -11,14 +11,14 @@ public class StageClearPersistanceInfo : PersistanceInfo<StageClearPersistanceIn
 
     public bool IsClearStage(int world, int area, int stage)
     {
-        return ClearStages.Contains(string.Format("{0}-{1}-{2}", world, area, stage));
+        return ClearStages.Contains(Key(world, area, stage));
     }
 
     public void AddClearStage(int world, int area, int stage)
     {
         if (!IsClearStage(world, area, stage))
         {
-            ClearStages.Add(string.Format("{0}-{1}-{2}", world, area, stage));
+            ClearStages.Add(Key(world, area, stage));
         }
     }
 
@@ -30,5 +30,10 @@ public class StageClearPersistanceInfo : PersistanceInfo<StageClearPersistanceIn
     public int ClearCountOfAll()
     {
         return ClearStages.Count;
+    }
+
+    static string Key(int world, int area, int stage)
+    {
+        return string.Format("{0}-{1}-{2}", world, area, stage);
     }
 }
