@@ -30,6 +30,7 @@ public static class Log
         sb.Append(", ");
       }
     }
+    Debug.Log(sb.ToString());
   }
 
   /// <summary>Debug.LogWarning</summary>

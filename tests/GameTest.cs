@@ -6,6 +6,7 @@ using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
 using System.Threading.Tasks;
+using GeneralAds.Common;
 using Main.Game;
 using UnityEngine;
 using Xunit;
@@ -54,6 +55,10 @@ public abstract class GameTest : IDisposable
         AdSwitcher.HasRemoveAdsItem = false;
         AdSwitcher.EnableInterstitial = true;
         AdSwitcher.EnableResumeInterstitial = false;
+        ABTest.Restore();
+        typeof(AdSwitcherAd).GetField("shown", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+        typeof(AdSwitcherAd).GetField("skipNextVideo", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
+        typeof(AdSwitcherConfigLoader).GetField("url", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(AdSwitcherConfigLoader.Instance, null);
         log.Clear();
         Application.logMessageReceived += (message, stackTrace, type) => log.Add(message);
     }

@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Text;
 using Belravio;
 using Main.Common;
 using Main.Game;
@@ -63,6 +64,7 @@ public class PartsTests : GameTest
         Assert.Equal(new[] { 0.5f }, CryptPlayerPrefs.GetFloatArray("floats"));
         Assert.Equal(new[] { true, false }, CryptPlayerPrefs.GetBoolArray("bools"));
         Assert.False(PlayerPrefs.HasKey("name"));
+        Assert.NotEqual(Convert.ToBase64String(Encoding.UTF8.GetBytes("ワンライン")), PlayerPrefs.GetString(Convert.ToBase64String(Encoding.UTF8.GetBytes("name"))));
         CryptPlayerPrefs.DeleteKey("int");
         Assert.Equal(3, CryptPlayerPrefs.GetInt("int", 3));
     }
@@ -159,7 +161,8 @@ public class PartsTests : GameTest
         Assert.Equal(SoundManager.SEType.Select, EnumHelper.FromInt<SoundManager.SEType>(9));
         Log.D("stage {0}", 3);
         Log.W("careful");
-        Assert.Equal(new[] { "stage 3", "careful" }, log);
+        Log.T(1, "a");
+        Assert.Equal(new[] { "stage 3", "careful", "1, a" }, log);
         Play();
         Assert.Equal(new Vector2(1242, 2208), CanvasHelper.Size);
     }
