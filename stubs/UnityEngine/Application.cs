@@ -175,11 +175,6 @@ namespace UnityEngine
         {
             return button == 0 && Host.mouseHeld;
         }
-
-        public static bool GetMouseButtonDown(int button)
-        {
-            return button == 0 && Host.pressFrame == Host.frame;
-        }
     }
 
     public static class Screen
@@ -245,16 +240,6 @@ namespace UnityEngine
             Values[key] = value;
         }
 
-        public static float GetFloat(string key, float defaultValue = 0f)
-        {
-            return Values.TryGetValue(key, out var value) && (value is float || value is int) ? Convert.ToSingle(value) : defaultValue;
-        }
-
-        public static void SetFloat(string key, float value)
-        {
-            Values[key] = value;
-        }
-
         public static bool HasKey(string key)
         {
             return Values.ContainsKey(key);
@@ -277,32 +262,23 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>Stands in for the remote-config service: values from UNITY_REMOTE_SETTINGS ("key=value,..."), or set by the host.</summary>
+    /// <summary>Stands in for the remote-config service: values from UNITY_REMOTE_SETTINGS ("key=value,...").</summary>
     public static class RemoteSettings
     {
         public delegate void UpdatedEventHandler();
 
-        public static event UpdatedEventHandler Updated;
+        // The values are fixed for the run, so Updated is never raised.
+        public static event UpdatedEventHandler Updated
+        {
+            add { }
+            remove { }
+        }
 
         public static int GetInt(string key, int defaultValue)
         {
-            if (Host.remoteSettings.TryGetValue(key, out var value))
-            {
-                return value;
-            }
             var setting = (Environment.GetEnvironmentVariable("UNITY_REMOTE_SETTINGS") ?? "").Split(',')
                 .Select(s => s.Split('=')).FirstOrDefault(s => s.Length == 2 && s[0].Trim() == key);
-            return setting != null && int.TryParse(setting[1], out value) ? value : defaultValue;
-        }
-
-        internal static void RaiseUpdated()
-        {
-            Updated?.Invoke();
-        }
-
-        internal static void Reset()
-        {
-            Updated = null;
+            return setting != null && int.TryParse(setting[1], out var value) ? value : defaultValue;
         }
     }
 

@@ -206,7 +206,6 @@ namespace UnityEngine
         public bool enabled
         {
             get { return m_Enabled; }
-            set { m_Enabled = value; }
         }
     }
 
@@ -336,7 +335,6 @@ namespace UnityEngine
         public Transform parent
         {
             get { return parentTransform; }
-            set { SetParent(value, true); }
         }
 
         internal int Depth
@@ -365,19 +363,9 @@ namespace UnityEngine
             get { return parentTransform == null ? Host.roots : parentTransform.children; }
         }
 
-        public int childCount
-        {
-            get { return children.Count; }
-        }
-
         public Transform GetChild(int index)
         {
             return children[index];
-        }
-
-        public int GetSiblingIndex()
-        {
-            return Siblings.IndexOf(this);
         }
 
         public void SetSiblingIndex(int index)
