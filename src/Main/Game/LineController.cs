@@ -51,10 +51,6 @@ namespace Main.Game
         /// </summary>
         public void DrawLine(float ratio, bool reverse = false)
         {
-            if (drawLineCount >= MaxDrawCount)
-            {
-                return;
-            }
             var stroke = strokes[drawLineCount];
             var rect = (RectTransform)transform;
             stroke.rectTransform.sizeDelta = rect.sizeDelta;
@@ -64,10 +60,6 @@ namespace Main.Game
 
         public void EraseLine()
         {
-            if (drawLineCount == 0)
-            {
-                return;
-            }
             drawLineCount--;
             strokes[drawLineCount].fillAmount = 0;
         }

@@ -23,7 +23,7 @@ namespace Main.Game
 
         public void OrderAll()
         {
-            var ordered = lines.Where(line => line != null).OrderBy(line => line.drawLineCount > 0).ToList();
+            var ordered = lines.OrderBy(line => line.drawLineCount > 0).ToList();
             for (int i = 0; i < ordered.Count; i++)
             {
                 ordered[i].transform.SetSiblingIndex(i);
