@@ -4,7 +4,7 @@ using System.Linq;
 using OneLine.DataStore;
 
 /// <summary>
-/// 計測用の記録: days are counted in 00:00 (UTC) crossings since the first boot.
+/// Records for metrics: days are counted in 00:00 (UTC) crossings since the first boot.
 /// </summary>
 [Serializable]
 public class MetricsPersistanceInfo : PersistanceInfo<MetricsPersistanceInfo>

@@ -7,7 +7,7 @@ using UnityEngine.UI;
 namespace Main.Common
 {
     /// <summary>
-    /// クリア時のダイアログ (reward, review request, lucky chance); "Cancel" closes it.
+    /// The clear dialog (reward, review request, lucky chance); "Cancel" closes it.
     /// </summary>
     public class ClearDialogController : MonoBehaviour
     {

@@ -7,7 +7,7 @@ using UnityEngine.UI;
 namespace Main.Common
 {
     /// <summary>
-    /// ダイアログ表示: dialogs are made under this object, the later on top.
+    /// Shows the dialogs: they are made under this object, the later on top.
     /// </summary>
     public class DialogManager : MonoBehaviour
     {

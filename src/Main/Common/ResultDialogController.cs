@@ -7,7 +7,7 @@ using UnityEngine.UI;
 namespace Main.Common
 {
     /// <summary>
-    /// リザルトダイアログ: shown after a clear; "Next" plays the next stage.
+    /// The result dialog, shown after a clear; "Next" plays the next stage.
     /// </summary>
     public class ResultDialogController : MonoBehaviour
     {

@@ -4,7 +4,7 @@ using UnityEngine.UI;
 namespace Main.Common
 {
     /// <summary>
-    /// 画面部品をコードで作る: the blank views of dialogs and headers (there are no prefabs).
+    /// Makes in code the blank views of dialogs and headers (there are no prefabs).
     /// </summary>
     public static class View
     {

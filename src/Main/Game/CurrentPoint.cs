@@ -5,7 +5,7 @@ using UnityEngine.UI;
 namespace Main.Game
 {
     /// <summary>
-    /// 現在地: the pulsing mark on the route's last point.
+    /// The current point: the pulsing mark on the route's last point.
     /// </summary>
     [RequireComponent(typeof(Image))]
     public class CurrentPoint : MonoBehaviour

@@ -7,7 +7,7 @@ using UnityEngine.UI;
 namespace Main.Game
 {
     /// <summary>
-    /// ステージ画面のヘッダー: the stage label, a clear mark and the pause button.
+    /// The stage screen's header: the stage label, a clear mark and the pause button.
     /// </summary>
     public class GameHeader : MonoBehaviour
     {

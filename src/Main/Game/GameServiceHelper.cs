@@ -11,7 +11,7 @@ namespace Main.Game
     }
 
     /// <summary>
-    /// ゲームサービス: a leaderboard per world, an achievement per world and area, and one of all clears.
+    /// Game services: a leaderboard per world, an achievement per world and area, and one of all clears.
     /// </summary>
     public class GameServiceHelper : IGameServiceHelper
     {

@@ -6,7 +6,7 @@ namespace Main.Game
     public static class LineManager
     {
         /// <summary>
-        /// begin から end への線に合わせる: centre at the midpoint, width the length, rotated along the line.
+        /// Fits the rect to the line from begin to end: centre at the midpoint, width the length, rotated along the line.
         /// A height above 0 sets the thickness; otherwise it stays.
         /// </summary>
         public static void SetLineTransform(RectTransform rect, Vector2 begin, Vector2 end, float height = 0)

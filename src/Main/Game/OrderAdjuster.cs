@@ -5,7 +5,7 @@ using UnityEngine;
 namespace Main.Game
 {
     /// <summary>
-    /// 線の描画順: drawn lines above undrawn ones, else the order they were added.
+    /// The lines' drawing order: drawn lines above undrawn ones, else the order they were added.
     /// </summary>
     public class OrderAdjuster : MonoBehaviour
     {

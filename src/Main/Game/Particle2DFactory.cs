@@ -7,7 +7,7 @@ using UnityEngine.UI;
 namespace Main.Game
 {
     /// <summary>
-    /// クリア時のパーティクル: a burst of particles from Origin that fade out.
+    /// The clear particles: a burst of particles from Origin that fade out.
     /// </summary>
     public class Particle2DFactory : Singleton<Particle2DFactory>
     {

@@ -7,7 +7,7 @@ using UnityEngine.UI;
 namespace Main.Game
 {
     /// <summary>
-    /// ポイントのエフェクト: grows and fades out, then destroys itself.
+    /// The point effect: grows and fades out, then destroys itself.
     /// </summary>
     [RequireComponent(typeof(Image))]
     public class PointEffect : MonoBehaviour

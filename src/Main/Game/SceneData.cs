@@ -7,7 +7,7 @@ using UnityEngine;
 namespace Main.Game
 {
     /// <summary>
-    /// シーンの共有データ: the stage being played, the shared references, and the start of a stage.
+    /// The scene's shared data: the stage being played, the shared references, and the start of a stage.
     /// </summary>
     public class SceneData : Singleton<SceneData>
     {
@@ -97,7 +97,7 @@ namespace Main.Game
         }
 
         /// <summary>
-        /// 次のステージへ: the area starts over at stage 0 where no data ships for the next one.
+        /// To the next stage: the area starts over at stage 0 where no data ships for the next one.
         /// </summary>
         public void Next()
         {

@@ -3,7 +3,7 @@ using UnityEngine;
 namespace OneLine.Analytics
 {
     /// <summary>
-    /// AppsFlyer から呼ばれる: saves the conversion status (af_status).
+    /// Called by AppsFlyer: saves the conversion status (af_status).
     /// </summary>
     public class AppsFlyerTrackerCallbacks : MonoBehaviour
     {

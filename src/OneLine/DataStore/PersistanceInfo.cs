@@ -5,7 +5,7 @@ using UnityEngine;
 namespace OneLine.DataStore
 {
     /// <summary>
-    /// 暗号化して保存するデータ: read once under the type's name, new when absent.
+    /// Data saved encrypted: read once under the type's name, new when absent.
     /// </summary>
     [Serializable]
     public class PersistanceInfo<T> where T : PersistanceInfo<T>, new()
