@@ -198,15 +198,9 @@ namespace UnityEngine
 
     public class Behaviour : Component
     {
-        [SerializeField] private bool m_Enabled = true;
         internal bool awoken;
         internal bool live;
         internal bool started;
-
-        public bool enabled
-        {
-            get { return m_Enabled; }
-        }
     }
 
     public class MonoBehaviour : Behaviour

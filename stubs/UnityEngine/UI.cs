@@ -213,7 +213,7 @@ namespace UnityEngine.UI
 
         public void OnPointerClick(PointerEventData eventData)
         {
-            if (interactable && enabled)
+            if (interactable)
             {
                 onClick.Invoke();
             }
