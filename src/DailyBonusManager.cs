@@ -267,6 +267,7 @@ public class DailyBonusManager : MonoBehaviour
     serverTimeSec = timeSec;
     PersistenceCheckoutTimeSec(serverTimeSec.Value);
     PlayerPrefHelper.SetBool(SaveKeyIsSyncing, false);
+    SecTimeUntilNextLoginBonus = intervalSecTimeToEnableBonus;
     CurrentState = State.Wait;
   }
 

@@ -135,6 +135,8 @@ public class ServiceTests : GameTest
         }
         Assert.False(PlayerPrefHelper.GetBool("1line.dailybonus.isSyncing"));
         Assert.InRange(PlayerPrefHelper.GetDouble(LastBonusTimeKey) - ServerNow.ToUnixTimeSec(), 0, 0.2);
+        Assert.Equal(DailyBonusManager.State.Wait, bonus.CurrentState);
+        Assert.InRange(bonus.SecTimeUntilNextLoginBonus.Value, 86400 - 0.2, 86400);
     }
 
     [Fact]
