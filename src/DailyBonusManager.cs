@@ -89,6 +89,11 @@ public class DailyBonusManager : MonoBehaviour
     InitOrRemoteSettingsUpdated();
   }
 
+  void OnDestroy()
+  {
+    RemoteSettings.Updated -= InitOrRemoteSettingsUpdated;
+  }
+
   private void InitOrRemoteSettingsUpdated()
   {
     var settingValue = RemoteSettings.GetInt(RemoteSettingKeytIntervalTime, DefaultIntervalSecTimeToEnableBonus);
@@ -213,6 +218,7 @@ public class DailyBonusManager : MonoBehaviour
       {
         exception = new Exception("Error = " + request.error + ", ResponseCode = " + request.responseCode);
       }
+      request.Dispose();
 
       if (exception != null)
       {

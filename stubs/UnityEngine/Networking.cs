@@ -87,7 +87,7 @@ namespace UnityEngine
 
 namespace UnityEngine.Networking
 {
-    public class UnityWebRequest
+    public class UnityWebRequest : IDisposable
     {
         private readonly string url;
         private HttpResponseMessage response;
@@ -139,6 +139,14 @@ namespace UnityEngine.Networking
             var header = response.Headers.NonValidated.Concat(response.Content.Headers.NonValidated)
                 .FirstOrDefault(h => string.Equals(h.Key, name, StringComparison.OrdinalIgnoreCase));
             return header.Key == null ? null : string.Join(", ", header.Value);
+        }
+
+        public void Dispose()
+        {
+            if (response != null)
+            {
+                response.Dispose();
+            }
         }
     }
 }
