@@ -95,6 +95,10 @@ public class RecommendCellButton : MonoBehaviour
             })
             .Subscribe(www =>
             {
+                if (isFetchIconComplete)
+                {
+                    Destroy(IconImage.texture);
+                }
                 isFetchIconComplete = true;
                 IconImage.texture = www.textureNonReadable;
                 www.Dispose();
@@ -108,6 +112,10 @@ public class RecommendCellButton : MonoBehaviour
             {
                 observableWWW.Dispose();
                 OnClickEvent = null;
+                if (isFetchIconComplete)
+                {
+                    Destroy(IconImage.texture);
+                }
             });
     }
 }
