@@ -809,7 +809,7 @@ namespace Main.Game
 
 		void Review()
 		{
-			ReviewUtility.ShowReviewPage("com.taldanor.oneline");
+			ReviewUtility.ShowReviewPage(Constants.AppId);
 			var appSetting = ApplicationPersistanceInfo.Instance;
 			appSetting.StoreReviewDone = true;
 			appSetting.Save(false);
