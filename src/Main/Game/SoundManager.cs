@@ -50,7 +50,7 @@ namespace Main.Game
             /// Picks one clip at random from GameBgmAudioClipList, so the list must be non-empty
             /// for a Game request.
             /// </summary>
-            public AudioClip GetRandomMainBgm()
+            public AudioClip GetRandomGameBgm()
             {
                 return GameBgmAudioClipList.Random();
             }
@@ -117,7 +117,7 @@ namespace Main.Game
                 clip = set.MainBgmAudioClip;
                 break;
             case BGMType.Game:
-                clip = set.GetRandomMainBgm();
+                clip = set.GetRandomGameBgm();
                 break;
             // Clear stops playback and leaves clip null, so the fade below then assigns a null
             // clip and plays it.
