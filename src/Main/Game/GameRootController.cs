@@ -270,13 +270,13 @@ namespace Main.Game
 				// A line is attached only to points at its two ends, and only if the point itself
 				// knows the opposite end.
 				foreach (var pointController in pointControllers) {
-					var currentPoint = pointController.pointInfo;
-					if (currentPoint.position == lineController.lineInfo.beginPosition) {
-						if(currentPoint.GetLine(lineController.lineInfo.endPosition) != null) {
+					var pointInfo = pointController.pointInfo;
+					if (pointInfo.position == lineController.lineInfo.beginPosition) {
+						if(pointInfo.GetLine(lineController.lineInfo.endPosition) != null) {
 							pointController.lineControllers.Add(lineController);
 						}
-					} else if (currentPoint.position == lineController.lineInfo.endPosition) {
-						if(currentPoint.GetLine(lineController.lineInfo.beginPosition) != null) {
+					} else if (pointInfo.position == lineController.lineInfo.endPosition) {
+						if(pointInfo.GetLine(lineController.lineInfo.beginPosition) != null) {
 							pointController.lineControllers.Add(lineController);
 						}
 					}
