@@ -8,7 +8,6 @@ public static class AppsFlyerHelper
 {
     public static Dictionary<string, object> ParseConversion(string jsonString)
     {
-        var jsonDictionary = Json.Deserialize(jsonString) as Dictionary<string, object>;
-        return jsonDictionary;
+        return Json.Deserialize(jsonString) as Dictionary<string, object>;
     }
 }

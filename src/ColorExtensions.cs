@@ -7,7 +7,6 @@ public static class ColorExtensions
         var red = (int)(color.r * 255);
         var green = (int)(color.g * 255);
         var blue = (int)(color.b * 255);
-        string colorCode = string.Format("#{0:X2}{1:X2}{2:X2}ff", red, green, blue);
-        return colorCode;
+        return string.Format("#{0:X2}{1:X2}{2:X2}ff", red, green, blue);
     }
 }

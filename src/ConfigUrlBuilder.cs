@@ -17,8 +17,7 @@ public static class ConfigUrlBuilder
         }
         var platformName = RuntimeHelper.IsIOS ? PlatformIOS : PlatformAndroid;
         var configName = ConfigName(abTestValue);
-        var url = string.Format(ConfigUrlBase, platformName, configName);
-        return url;
+        return string.Format(ConfigUrlBase, platformName, configName);
     }
 
     public static string ConfigName(ABTestValue abTestValue = null)

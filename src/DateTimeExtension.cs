@@ -20,8 +20,7 @@ public static class DateTimeExtension
     public static DateTime FromUnixTimeSec(
         this DateTime dateTime, double unixTimeSec)
     {
-        var time = UnixEpoch.AddSeconds((long)unixTimeSec);
-        return time;
+        return UnixEpoch.AddSeconds((long)unixTimeSec);
     }
 
     public static double ToUnixTimeSec(

@@ -96,9 +96,8 @@ public static class GAWrapper
     {
         get
         {
-            var retValue = googleAnalyticsV4 != null ? googleAnalyticsV4 : GoogleAnalyticsV4.instance;
-            googleAnalyticsV4 = retValue;
-            return retValue;
+            googleAnalyticsV4 = googleAnalyticsV4 != null ? googleAnalyticsV4 : GoogleAnalyticsV4.instance;
+            return googleAnalyticsV4;
         }
     }
 

@@ -104,8 +104,7 @@ namespace Belravio
     /// </summary>
     public static void SetBool(string key, bool value)
     {
-      var v = value ? 1 : 0;
-      SetInt(key, v);
+      SetInt(key, value ? 1 : 0);
     }
 
     /// <summary>
@@ -114,8 +113,7 @@ namespace Belravio
     public static bool GetBool(string key, bool defaultValue = false)
     {
       // Only a stored 1 reads as true; any other stored number reads as false.
-      var result = GetInt(key, defaultValue ? 1 : 0);
-      return result == 1;
+      return GetInt(key, defaultValue ? 1 : 0) == 1;
     }
 
     /// <summary>
@@ -266,8 +264,7 @@ namespace Belravio
       // Every accessor depends on this giving the same text for the same name. Otherwise a value
       // saved under a key could not be found again.
       var byteValue = AesCryptography.Encrypt(Encoding.UTF8.GetBytes(key), CryptKey, CryptIV);
-      var encryptValue = Convert.ToBase64String(byteValue);
-      return encryptValue;
+      return Convert.ToBase64String(byteValue);
     }
 
     /// <summary>

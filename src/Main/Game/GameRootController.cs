@@ -65,8 +65,7 @@ namespace Main.Game
 			get {
 				Vector2 pos;
 				RectTransformUtility.ScreenPointToLocalPointInRectangle (PointRootRectTrans, Input.mousePosition, Camera.main, out pos);
-				Vector3 position = pos;
-				return position;
+				return pos;
 			}
 		}
 
@@ -76,8 +75,7 @@ namespace Main.Game
 		ResultDialogController.Type DialogTypeByRemoveAds {
 			get {
 				var itemInfo = ItemPersistanceInfo.Instance;
-				var dialogType = (itemInfo.HasRemoveAdsItem || itemInfo.HasCompletePackItem) ? ResultDialogController.Type.NoAd :  ResultDialogController.Type.Ad;
-				return dialogType;
+				return (itemInfo.HasRemoveAdsItem || itemInfo.HasCompletePackItem) ? ResultDialogController.Type.NoAd :  ResultDialogController.Type.Ad;
 			}
 		}
 
@@ -152,8 +150,7 @@ namespace Main.Game
 
 		static void TrackingStartGame()
 		{
-			var instance = SceneData.Instance;
-			var worldNumber = instance.WorldNumber + 1;
+			var worldNumber = SceneData.Instance.WorldNumber + 1;
 			var areaNumber = SceneData.AreaNumber + 1;
 			var stageNumber = SceneData.StageNumber + 1;
 
@@ -505,8 +502,7 @@ namespace Main.Game
 			// Elapsed play time excludes time spent with the app paused. For example, starting at
 			// 10 s, now at 100 s, with 30 s suspended, the result is 60. The fraction is truncated
 			// toward zero by the cast.
-			var pastTimeSec = (long)(Time.realtimeSinceStartup - startStageTimeSec - suspendTimeSecTotal);
-			return pastTimeSec;
+			return (long)(Time.realtimeSinceStartup - startStageTimeSec - suspendTimeSecTotal);
 		}
 
 		public void ShowHint()
@@ -599,8 +595,7 @@ namespace Main.Game
 			SoundManager.Instance.StopBGM();
 			var observables = new List<IObservable<Unit>>();
 			foreach(var point in pointControllers) {
-				IObservable<Unit> pointEffect = PointEffect(point.transform, 2.0f, 1.8f, false);
-				observables.Add(pointEffect);
+				observables.Add(PointEffect(point.transform, 2.0f, 1.8f, false));
 			}
 			// The finish steps, which save data and show dialogs, run only after every point's
 			// clear effect has completed.
