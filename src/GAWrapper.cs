@@ -262,7 +262,7 @@ public static class GAWrapper
     {
         if (world == 2)
         {
-            level = level + 10;
+            level = level + Constants.MaxLevelNumber;
         }
         return string.Format(
             StageEventLabelFormatModeAndStage,

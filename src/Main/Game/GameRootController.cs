@@ -789,7 +789,7 @@ namespace Main.Game
 		private void OnVideoHintAdCloseHandler (AdConfig config, bool result, bool isSkip)
 		{
 			if (ApplicationPersistanceInfo.Instance.SoundEnable) {
-				SoundManager.Instance.FadeVolume(1.0f, 1.0f);
+				SoundManager.Instance.FadeVolume(Constants.SoundVolume, 1.0f);
 			}
 			if (!result) {
 				SceneData.DialogManager.ShowMovieNotFoundDialog(OnCloseAllDialog);

@@ -38,7 +38,7 @@ namespace Main.Game
         public int WorldNumber { get { return worldNumber; } }
 
         // As GAWrapper's labels: area + 1, and + 10 in world 1
-        public int LogLevelNumber { get { return areaNumber + 1 + (worldNumber == 1 ? 10 : 0); } }
+        public int LogLevelNumber { get { return areaNumber + 1 + (worldNumber == 1 ? Constants.MaxLevelNumber : 0); } }
 
         public int LogStageNumber { get { return stageNumber + 1; } }
 
